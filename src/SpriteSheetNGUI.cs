@@ -1,0 +1,68 @@
+using UnityEngine;
+
+public class SpriteSheetNGUI : MonoBehaviour {
+
+	public int _fps = 10;	
+	private int _lastFrame = -1;
+	private bool FirstTime = true;
+
+
+	public int TimePlaying;
+	public bool IsLoop;
+	public bool ShowDebug;
+
+	private int NumberFrames = 4;
+	private string[] spriteNames = new string[] { "1", "2", "3", "4" };
+	private int CurrentFrame;
+	private float MyTime;
+
+	private UISprite mySprite;
+	private Vector2 _size;
+
+	
+	void Start ()
+	{
+		mySprite = GetComponent<UISprite>();
+		mySprite.spriteName = spriteNames[CurrentFrame];
+		mySprite.MarkAsChanged();
+		NumberFrames = spriteNames.Length;
+
+		if (TimePlaying > 0) {
+			// Integer division. 4 frames over 2 s gives 2 fps, but over 5 s it gives 0 fps and the
+			// first frame stays.
+			_fps = NumberFrames / TimePlaying;
+				}
+		else {
+			// _fps must be non-zero here. 4 frames at 10 fps gives TimePlaying 0.
+			TimePlaying = NumberFrames / _fps;
+		}
+
+	}
+
+
+	void Update ()
+	{
+		// A non-looping sheet stops updating once it reaches its last frame.
+		if (!FirstTime && !IsLoop)
+			return;
+
+		mySprite.spriteName = spriteNames[CurrentFrame];
+		mySprite.MarkAsChanged();
+		
+		MyTime += Time.deltaTime;
+		// At 10 fps, 0.35 s gives frame 3 of 4.
+		CurrentFrame = ((int)(MyTime * _fps)) % NumberFrames;
+
+		if (!IsLoop && CurrentFrame == NumberFrames - 1)
+						FirstTime = false;
+
+
+		if (ShowDebug)
+						Debug.Log ("Frame:"+CurrentFrame);
+	}
+
+
+	public void StopAnimation(bool _value){
+		IsLoop = !_value;
+	}
+}
