@@ -356,4 +356,12 @@ public class Boton : MonoBehaviour {
 		notaMantenida.rayo.gameObject.GetComponent<ColorRayo>().changeValue(ColorRayo.Estado.ON);
 		notaMantenida.rayo.gameObject.GetComponent<ColorRayo>().actualizaColor();
 	}
+
+	public enum TipoInfo {
+		GOOD,
+		BAD,
+		PERFECT,
+		COMBO_X2,
+		COMBO_X10
+	}
 }

@@ -6,6 +6,7 @@ public class Sample : MonoBehaviour {
 	private float duracion;
 
 	public enum CategoriaSample {
+		NONE,
 		BASS,
 		DRUMS,
 		LOOPS,
