@@ -19,10 +19,10 @@ public class AndroidBackButton : MonoBehaviour {
 	
     /// <summary>
     /// gameManager is looked up only in the second multiplayer mode; the branches that use it check
-    /// that flag first.
+    /// that flag first. The online menu has no "_Code", so there it stays null.
     /// </summary>
     void Start() {
-        if (Juego.isMultiplayer2) { gameManager = GameObject.Find("_Code").GetComponent<GameMP_Manager>(); }
+        if (Juego.isMultiplayer2) { gameManager = (GameMP_Manager)FindObjectOfType(typeof(GameMP_Manager)); }
     }
 
 	// Update is called once per frame

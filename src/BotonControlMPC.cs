@@ -129,10 +129,13 @@ public class BotonControlMPC : MonoBehaviour {
                 Debug.Log("grabando: "+Singletone<Grabador>.instance.recOutput);
                 Singletone<Grabador>.instance.activar();
                 // Each REC press flips the recording flag. The press that turns it off ends the
-                // session and opens the post-recording panel.
+                // session and opens the post-recording panel; the press that turns it on clears
+                // the microphone flag, so this take saves through Grabador.
                 Singletone<MPC>.instance.grabando = !Singletone<MPC>.instance.grabando;
                 if(Singletone<MPC>.instance.grabando == false)
                     Singletone<MPC>.instance.finGrabacion();
+                else
+                    Singletone<MPC>.instance.finGrabacionMIC = false;
                 break;
             case TipoControl.MIC:
                 activarBoton("ledMic");
@@ -228,6 +231,8 @@ public class BotonControlMPC : MonoBehaviour {
         
 
         Singletone<MPC>.instance.microfono.clip = Microphone.Start (device, false, duracionMaxGrab, 44100); // empezamos a grabar (false indica que no queremos que se repita automáticamente)
+        Singletone<MPC>.instance.finGrabacionMIC = false;
+        Singletone<MPC>.instance.tiempoGrabando = 0;
 
         StartCoroutine(esperarFinGrabacionMicro(duracionMaxGrab));
     }
@@ -243,7 +248,7 @@ public class BotonControlMPC : MonoBehaviour {
     /// post-recording panel.
     /// </summary>
     private IEnumerator esperarFinGrabacionMicro(int duracion){
-        while(Singletone<MPC>.instance.finGrabacionMIC == false && Singletone<MPC>.instance.microfono.clip == null && Singletone<MPC>.instance.tiempoGrabando >= duracion){
+        while(Singletone<MPC>.instance.finGrabacionMIC == false && Singletone<MPC>.instance.microfono.clip != null && Singletone<MPC>.instance.tiempoGrabando < duracion){
             yield return new WaitForSeconds(1f);
             Singletone<MPC>.instance.tiempoGrabando++;
         }

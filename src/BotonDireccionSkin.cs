@@ -28,6 +28,7 @@ public class BotonDireccionSkin : MonoBehaviour {
     {
         if (enabled && !isPressed)
         {
+            actual = center.centeredObject;
             InfoSkin info = actual.GetComponent<InfoSkin>();
             int multiplicador = 0;
             if (direcction == Direction.Left) { 

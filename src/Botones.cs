@@ -14,6 +14,7 @@ public class Botones : MonoBehaviour {
 	public GameObject Panel_Multiplayer;
 	public GameObject Panel_Radio;
 	public TipoBoton tipo;
+	public string url = "http://stream.dubbase.fm:7004";
 
 	private GameMP_Manager gameManager;
 
@@ -249,8 +250,6 @@ public class Botones : MonoBehaviour {
 		GameObject.Find ("ErrorPanel").SendMessage ("Hidden");
 
 		Debug.Log ("Radio - getting the www from the stream directly.");
-		
-		string url = "http://stream.dubbase.fm:7004";
 		
 		Debug.Log ("Url: " + url);
 

@@ -60,10 +60,8 @@ public class CargarSamplesGUI : MonoBehaviour
                     {
                         if (t2.name == "titulo")
                         {
-                            // Titles longer than 12 characters are cut. Clamp with a minimum of 12
-                            // makes the length 12 to 20; example: a 15-character title keeps 15
-                            // characters and gains "...".
-                            string titulo = (sample.Titulo.Length > 12) ? sample.Titulo.Substring(0, Mathf.Clamp(sample.Titulo.Length, 12, 20)) + "..." : sample.Titulo;
+                            // Titles longer than 12 characters are cut to 12 and gain "...".
+                            string titulo = (sample.Titulo.Length > 12) ? sample.Titulo.Substring(0, 12) + "..." : sample.Titulo;
                             t2.GetComponent<UILabel>().text = titulo;
                         }
                         else if (t2.name == "tiempo")

@@ -98,6 +98,9 @@ public class ConnectGooglePlay : MonoBehaviour {
 				OnPlayerConnected();
 			}
 		
+		SA_Singleton<GooglePlayConnection>.instance.addEventListener("player_connected", OnPlayerConnected);
+		SA_Singleton<GooglePlayConnection>.instance.addEventListener("player_disconnected", OnPlayerDisconnected);
+
 		// connect is requested every time, whatever the state checked above.
 		SA_Singleton<GooglePlayConnection>.instance.connect();
 

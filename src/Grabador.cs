@@ -173,7 +173,7 @@ public class Grabador : Singletone<Grabador> {
 		Byte[] datastring  = System.Text.Encoding.UTF8.GetBytes("data");
 		fileStream.Write(datastring, 0, 4);
 		
-		Byte[] subChunk2 = BitConverter.GetBytes(fileStream.Length * 2 - headerSize );
+		Byte[] subChunk2 = BitConverter.GetBytes(fileStream.Length - headerSize );
 		fileStream.Write(subChunk2, 0, 4);
 		
 		fileStream.Close();

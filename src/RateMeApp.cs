@@ -28,6 +28,7 @@ public class RateMeApp : MonoBehaviour {
 		{
 
 			AndroidRateUsPopUp popup = AndroidRateUsPopUp.Create("Rate this app!", rateText, rateUrl);
+			popup.addEventListener(UnionAssets.FLE.BaseEvent.COMPLETE, OnRatePopUpClose);
 				
 
 			showedRate = true;

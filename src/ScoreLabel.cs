@@ -19,6 +19,16 @@ public class ScoreLabel : Photon.MonoBehaviour {
 		}
 	}
 	
+	// GameMP_Manager hands [numPlayer, local position, local scale] as instantiation data.
+	void OnPhotonInstantiate (PhotonMessageInfo info) {
+		object[] datos = photonView.instantiationData;
+		int numPlayer = (int)datos[0];
+		transform.name = "lScore Player" + numPlayer;
+		transform.parent = GameObject.Find ("Panel" + numPlayer).transform;
+		transform.localPosition = (Vector3)datos[1];
+		transform.localScale = (Vector3)datos[2];
+	}
+
 	// Update is called once per frame
 	void Update () {
 

@@ -15,6 +15,9 @@ namespace StandIn
 		/// <summary>Raised by Reset, so that the plug-in stand-ins clear their static state.</summary>
 		public static event Action AtReset;
 
+		/// <summary>Raised at the start of each frame, so that a plug-in stand-in answers a call a frame later, as a server would.</summary>
+		public static event Action AtFrame;
+
 		public static readonly List<string> Log = new List<string>();
 		public static readonly List<Exception> Errors = new List<Exception>();
 		public static readonly List<string> LevelRequests = new List<string>();
@@ -117,6 +120,7 @@ namespace StandIn
 			keysDown.Clear();
 			keysDown.UnionWith(keysNext);
 			keysNext.Clear();
+			AtFrame?.Invoke();
 
 			RunStarts();
 			foreach (MonoBehaviour mb in Live()) if (mb.started) Call(mb, "FixedUpdate", new object[0], false);
