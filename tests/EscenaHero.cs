@@ -65,6 +65,7 @@ public static class EscenaHero
 		return Host.Prefab(go).transform;
 	}
 
+	// Construir(multi): the scene's objects, run inside Host.Build or a registered builder, after Juego.cancionSeleccionada is set (multi: as Registrar).
 	public static void Construir(bool multi = false)
 	{
 		Hero hero = N<Hero>("Hero");

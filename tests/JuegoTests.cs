@@ -125,8 +125,7 @@ public class JuegoTests : Escena
 		Host.Step();
 		Transform[] filas = lista.transform.Cast<Transform>().ToArray();
 		Assert.Equal(EscenaHero.Amateur.Select(c => c.titulo), filas.Select(f => f.GetComponentInChildren<UILabel>().text));
-		Assert.Equal(abiertas, filas.TakeWhile(f => f.GetComponentInChildren<SongLocked>() == null).Count());
-		Assert.Equal(abiertas, filas.Count(f => f.GetComponentInChildren<SongLocked>() == null));
+		Assert.Equal(filas.Select((f, i) => i >= abiertas), filas.Select(f => f.GetComponentInChildren<SongLocked>() != null));
 		Assert.Equal(new[] { "estrellas 02" }, filas[0].GetComponentsInChildren<StarsScore>().Select(e => e.GetComponent<UISprite>().spriteName));
 		Assert.Empty(filas[1].GetComponentsInChildren<StarsScore>());
 		Host.Tap(filas[1].Find("btnPro").gameObject);

@@ -320,8 +320,7 @@ public class OnlineTests : Escena
 		Partida(false);
 		Rival(2);
 		if (mio) Host.Tap(GameObject.Find("btnRETRY"));
-		else otroScore.transform.root.GetComponent<PhotonView>();
-		if (!mio) gm.photonView.ExecuteRPC("RetryingGame", true);
+		else gm.photonView.ExecuteRPC("RetryingGame", true);
 		Assert.Equal(mio ? new object[] { true } : new object[0], Enviado("RetryingGame"));
 		Assert.False(PhotonNetwork.isMessageQueueRunning);
 		Host.Step();

@@ -79,19 +79,13 @@ public class RoomInfo
 
 public class Room : RoomInfo { }
 
-public class PhotonMessageInfo
-{
-	public readonly PhotonPlayer sender;
-
-	public PhotonMessageInfo(PhotonPlayer sender) { this.sender = sender; }
-}
+public class PhotonMessageInfo { }
 
 /// <summary>An RPC sent to the other clients, kept for the host.</summary>
 public class SentRPC
 {
 	public string methodName;
 	public object parameter;
-	public PhotonView view;
 }
 
 /// <summary>The peer: nothing waits to go out, so sending is a no-op.</summary>
@@ -110,7 +104,7 @@ public class PhotonView : UnityEngine.MonoBehaviour
 	public void RPC(string methodName, PhotonTargets target, object parameter)
 	{
 		if (target == PhotonTargets.All) ExecuteRPC(methodName, parameter);
-		else PhotonNetwork.SentRPCs.Add(new SentRPC { methodName = methodName, parameter = parameter, view = this });
+		else PhotonNetwork.SentRPCs.Add(new SentRPC { methodName = methodName, parameter = parameter });
 	}
 
 	/// <summary>Runs an RPC on this object's scripts, as received: the host delivers another player's RPC with it.</summary>
@@ -123,6 +117,7 @@ public class PhotonView : UnityEngine.MonoBehaviour
 public static class PhotonNetwork
 {
 	static readonly List<Room> rooms = new List<Room>();
+	static bool leaving;
 
 	public static string playerName;
 	public static bool isMessageQueueRunning;
@@ -137,6 +132,7 @@ public static class PhotonNetwork
 	static PhotonNetwork()
 	{
 		StandIn.Host.AtReset += Reset;
+		StandIn.Host.AtFrame += LeftRoom;
 		Reset();
 	}
 
@@ -144,6 +140,7 @@ public static class PhotonNetwork
 	{
 		rooms.Clear();
 		SentRPCs.Clear();
+		leaving = false;
 		connectionState = ConnectionState.Disconnected;
 		playerName = string.Empty;
 		isMessageQueueRunning = true;
@@ -169,6 +166,7 @@ public static class PhotonNetwork
 	public static void Disconnect()
 	{
 		if (room != null) LeaveLocal();
+		leaving = false;
 		connectionState = ConnectionState.Disconnected;
 		SendToScene("OnDisconnectedFromPhoton", null);
 	}
@@ -208,12 +206,19 @@ public static class PhotonNetwork
 		return true;
 	}
 
-	/// <summary>Leaves the room (a room left empty goes away) and sends OnLeftRoom.</summary>
+	/// <summary>Asks to leave: the server answers at the next frame, when the room is left (and goes away if empty) and OnLeftRoom is sent.</summary>
 	public static bool LeaveRoom()
 	{
+		leaving = true;
+		return true;
+	}
+
+	static void LeftRoom()
+	{
+		if (!leaving) return;
+		leaving = false;
 		LeaveLocal();
 		SendToScene("OnLeftRoom", null);
-		return true;
 	}
 
 	public static void LoadLevel(string levelName) { Application.LoadLevel(levelName); }
@@ -272,7 +277,7 @@ public static class PhotonNetwork
 		pv.isMine = owner == player;
 		pv.instantiationData = data;
 		var go = (GameObject)Object.Instantiate(prefab, position, rotation);
-		go.SendMessage("OnPhotonInstantiate", new PhotonMessageInfo(owner), SendMessageOptions.DontRequireReceiver);
+		go.SendMessage("OnPhotonInstantiate", new PhotonMessageInfo(), SendMessageOptions.DontRequireReceiver);
 		return go;
 	}
 
