@@ -78,7 +78,6 @@ namespace UnityEngine
 		public float volume = 1f;
 		public float pitch = 1f;
 		public bool loop;
-		public bool mute;
 		public AudioRolloffMode rolloffMode;
 		public float dopplerLevel = 1f;
 		public float minDistance = 1f;
@@ -119,11 +118,8 @@ namespace UnityEngine
 			for (int i = 0; i < frames; i++)
 			{
 				int frame = (int)position;
-				if (!mute)
-				{
-					mix[i * 2] += clip.Sample(frame, 0) * volume;
-					mix[i * 2 + 1] += clip.Sample(frame, 1) * volume;
-				}
+				mix[i * 2] += clip.Sample(frame, 0) * volume;
+				mix[i * 2 + 1] += clip.Sample(frame, 1) * volume;
 				position += step;
 				if (position >= clip.samples && !clip.endless)
 				{

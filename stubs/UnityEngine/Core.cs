@@ -14,7 +14,6 @@ namespace UnityEngine
 		public static float deltaTime { get; private set; }
 		public static float timeScale = 1f;
 		public static float realtimeSinceStartup { get; private set; }
-		public static int frameCount { get { return Host.frame; } }
 
 		internal static void Advance(float dt)
 		{
@@ -56,7 +55,6 @@ namespace UnityEngine
 		public static bool HasKey(string key) { return values.ContainsKey(key); }
 		public static void DeleteKey(string key) { values.Remove(key); }
 		public static void DeleteAll() { values.Clear(); }
-		public static void Save() { }
 	}
 
 	/// <summary>Reads the Resources folder copied beside the assembly: .txt as TextAsset, .wav as AudioClip; prefabs the host registered, by name.</summary>
@@ -100,7 +98,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Write(message); }
-		public static void LogWarning(object message) { Write(message); }
 		public static void LogError(object message) { Write("ERROR: " + message); }
 
 		static void Write(object message)
@@ -116,7 +113,7 @@ namespace UnityEngine
 		public static bool GetKeyDown(KeyCode key) { return Host.keysDown.Contains(key); }
 	}
 
-	public enum KeyCode { None = 0, Escape = 27, Space = 32, Return = 13 }
+	public enum KeyCode { None = 0, Escape = 27 }
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 

@@ -458,19 +458,12 @@ namespace StandIn
 			}
 		}
 
-		internal static void StopCoroutines(MonoBehaviour mb, string name)
-		{
-			coroutines.RemoveAll(c => c.owner == mb && (name == null || c.methodName == name));
-		}
-
 		internal static void AddInvoke(MonoBehaviour mb, string name, float time, float rate)
 		{
 			invokes.Add(new InvokeCall { mb = mb, name = name, due = Time.time + time, rate = rate });
 		}
 
 		internal static void CancelInvoke(MonoBehaviour mb, string name) { invokes.RemoveAll(i => i.mb == mb && (name == null || i.name == name)); }
-
-		internal static bool IsInvoking(MonoBehaviour mb, string name) { return invokes.Any(i => i.mb == mb && i.name == name); }
 
 		static void RunInvokes()
 		{

@@ -89,11 +89,6 @@ namespace UnityEngine
 			Host.Register(this);
 		}
 
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (Type c in components) AddComponent(c);
-		}
-
 		public Transform transform { get { return (Transform)components[0]; } }
 		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return activeFlag; } }
@@ -254,7 +249,6 @@ namespace UnityEngine
 		}
 
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value.x, value.y, value.z); } }
-		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value.x, value.y, value.z); } }
 
 		public void Translate(float x, float y, float z) { localPosition += new Vector3(x, y, z); }
 		public void Translate(Vector3 v) { localPosition += v; }
@@ -295,14 +289,11 @@ namespace UnityEngine
 			return r is IEnumerator e ? Host.StartCoroutine(this, e, methodName) : null;
 		}
 
-		public void StopCoroutine(string methodName) { Host.StopCoroutines(this, methodName); }
-		public void StopAllCoroutines() { Host.StopCoroutines(this, null); }
 
 		public void Invoke(string methodName, float time) { Host.AddInvoke(this, methodName, time, -1f); }
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { Host.AddInvoke(this, methodName, time, repeatRate); }
 		public void CancelInvoke() { Host.CancelInvoke(this, null); }
 		public void CancelInvoke(string methodName) { Host.CancelInvoke(this, methodName); }
-		public bool IsInvoking(string methodName) { return Host.IsInvoking(this, methodName); }
 
 		public static void print(object message) { Debug.Log(message); }
 	}
