@@ -57,19 +57,8 @@ public static class AdmobAdAgent
 		}
 	}
 
-	// Host side: what the ad network would report.
-	public static void RaiseReceiveAd() { Action h = OnReceiveAd; if (h != null) h(); }
-	public static void RaiseFailedToReceiveAd(string error) { Action<string> h = OnFailedToReceiveAd; if (h != null) h(error); }
-	public static void RaisePresentScreen() { Action h = OnPresentScreen; if (h != null) h(); }
-	public static void RaiseDismissScreen() { Action h = OnDismissScreen; if (h != null) h(); }
-	public static void RaiseLeaveApplication() { Action h = OnLeaveApplication; if (h != null) h(); }
-	public static void RaiseReceiveAdInterstitial() { Action h = OnReceiveAdInterstitial; if (h != null) h(); }
-	public static void RaiseFailedToReceiveAdInterstitial(string error) { Action<string> h = OnFailedToReceiveAdInterstitial; if (h != null) h(error); }
+	// Host side: the ad network reports an interstitial on screen.
 	public static void RaisePresentScreenInterstitial() { Action h = OnPresentScreenInterstitial; if (h != null) h(); }
-	public static void RaiseDismissScreenInterstitial() { Action h = OnDismissScreenInterstitial; if (h != null) h(); }
-	public static void RaiseLeaveApplicationInterstitial() { Action h = OnLeaveApplicationInterstitial; if (h != null) h(); }
-	public static void RaiseAdShown() { Action h = OnAdShown; if (h != null) h(); }
-	public static void RaiseAdHidden() { Action h = OnAdHidden; if (h != null) h(); }
 }
 
 public class AdmobAd

@@ -64,11 +64,6 @@ public class EasyTouch : MonoBehaviour
 		pickedByFinger.Remove(finger);
 	}
 
-	public static void RaiseDragStart(GameObject picked, Vector2 delta, int finger = 0)
-	{
-		Raise(On_DragStart, picked, delta, finger);
-	}
-
 	public static void RaiseDrag(GameObject picked, Vector2 delta, int finger = 0)
 	{
 		Raise(On_Drag, picked, delta, finger);

@@ -44,12 +44,6 @@ namespace UnionAssets.FLE
 			if (listeners.TryGetValue(eventName, out list)) list.Remove(listener);
 		}
 
-		public int ListenerCount(string eventName)
-		{
-			List<Action<CEvent>> list;
-			return listeners.TryGetValue(eventName, out list) ? list.Count : 0;
-		}
-
 		/// <summary>Calls the listeners registered for the name (on a copy of the list).</summary>
 		public void dispatch(string eventName, object data = null)
 		{
@@ -245,10 +239,6 @@ public class AndroidRateUsPopUp : UnionAssets.FLE.EventDispatcher
 {
 	public static readonly List<AndroidRateUsPopUp> shown = new List<AndroidRateUsPopUp>();
 
-	public string title;
-	public string message;
-	public string url;
-
 	static AndroidRateUsPopUp()
 	{
 		StandIn.Host.AtReset += () => shown.Clear();
@@ -257,18 +247,13 @@ public class AndroidRateUsPopUp : UnionAssets.FLE.EventDispatcher
 	public static AndroidRateUsPopUp Create(string title, string message, string url)
 	{
 		AndroidRateUsPopUp popup = new AndroidRateUsPopUp();
-		popup.title = title;
-		popup.message = message;
-		popup.url = url;
 		shown.Add(popup);
 		return popup;
 	}
 
-	/// <summary>Host side: the user's answer, dispatched as COMPLETE with data (int)result.
-	/// Rating opens the store page (recorded by Application.OpenURL).</summary>
+	/// <summary>Host side: the user's answer, dispatched as COMPLETE with data (int)result.</summary>
 	public void Answer(AndroidDialogResult result)
 	{
-		if (result == AndroidDialogResult.RATED) Application.OpenURL(url);
 		dispatch(UnionAssets.FLE.BaseEvent.COMPLETE, (int)result);
 	}
 }

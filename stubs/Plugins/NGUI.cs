@@ -61,9 +61,6 @@ public class UILabel : UIWidget
 	public enum Overflow
 	{
 		ShrinkContent,
-		ClampContent,
-		ResizeFreely,
-		ResizeHeight,
 	}
 
 	public string text = string.Empty;

@@ -382,7 +382,7 @@ namespace StandIn
 			object result;
 			try { result = m.Invoke(mb, m.GetParameters().Length == 0 ? null : args); }
 			catch (TargetInvocationException e) { Report(e.InnerException); return null; }
-			if (result is IEnumerator routine && (coroutine || IsCallback(name))) return StartCoroutine(mb, routine, name);
+			if (result is IEnumerator routine && (coroutine || IsCallback(name))) return StartCoroutine(mb, routine);
 			return result;
 		}
 
@@ -417,9 +417,9 @@ namespace StandIn
 
 		// ---------------- coroutines and Invoke
 
-		internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine, string name = null)
+		internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine)
 		{
-			var c = new Coroutine(mb, routine, name);
+			var c = new Coroutine(mb, routine);
 			coroutines.Add(c);
 			Advance(c);
 			return c;

@@ -286,7 +286,7 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(string methodName, object value)
 		{
 			object r = Host.Call(this, methodName, value == null ? new object[0] : new[] { value }, false);
-			return r is IEnumerator e ? Host.StartCoroutine(this, e, methodName) : null;
+			return r is IEnumerator e ? Host.StartCoroutine(this, e) : null;
 		}
 
 
@@ -309,15 +309,13 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal readonly MonoBehaviour owner;
-		internal readonly string methodName;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal Func<bool> ready;
 		internal bool done;
 
-		internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			this.owner = owner;
-			this.methodName = methodName;
 			stack.Push(routine);
 		}
 	}
