@@ -146,6 +146,7 @@ public class BotonControlMPC : MonoBehaviour {
                 // captured.
                 if(!grabandoMIC){
                     detenerMicro();
+                    StopAllCoroutines();
                     Singletone<MPC>.instance.finGrabacionMIC = true;
 
                     if(Singletone<MPC>.instance.microfono.clip != null)
@@ -255,6 +256,7 @@ public class BotonControlMPC : MonoBehaviour {
 
         if(Singletone<MPC>.instance.tiempoGrabando >= duracion){
             Singletone<MPC>.instance.finGrabacionMIC = true;
+            grabandoMIC = false;
             Microphone.End(nombreDispositivoMIC);
             if(Singletone<MPC>.instance.microfono.clip != null){
                 Singletone<MPC>.instance.finGrabacion();

@@ -167,6 +167,8 @@ public class Juego : Singletone<Juego>
 	void Start ()
 	{
 		puntuacion = 0;
+		combos = 0;
+		perfects = 0;
 		nStars = 1;
 		Juego.pausa(false);
 		notasFalladas = 0;

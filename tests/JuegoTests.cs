@@ -173,7 +173,14 @@ public class JuegoTests : Escena
 	public void PauseResumeBackKeyRetryMenuAndNextSong()
 	{
 		Jugar(30f);
-		Host.Run(0.5f);
+		Tocar(Proxima(), b => b.sensorPerfect);
+		Host.Tap(GameObject.Find("btnPAUSA"));
+		Host.Tap(GameObject.Find("btnRETRY"));
+		Host.Step();
+		for (int i = 0; i < 4; i++) Tocar(Proxima(), b => b.sensorPerfect);
+		Host.Step();
+		Assert.Equal(400, Juego.puntuacion);
+		Assert.Equal("4", GameObject.Find("gtPerfects").GetComponent<GUIText>().text);
 		AudioSource musica = rep.audio;
 		GameObject pausa = Hero.instance.pnlPausa.gameObject;
 		foreach (Action pausar in new Action[] { () => Host.Tap(GameObject.Find("btnPAUSA")), () => Host.PressKey(KeyCode.Escape), () => Host.ApplicationPause(true) })
@@ -197,24 +204,24 @@ public class JuegoTests : Escena
 		Assert.Equal(1f, Time.timeScale);
 		Host.Tap(GameObject.Find("btnNextSong"));
 		Assert.Equal(EscenaHero.Amateur[1], Juego.cancionSeleccionada);
-		Assert.Equal(new[] { "Hero", "MenuPrincipal", "Hero" }, Host.LevelRequests);
+		Assert.Equal(new[] { "Hero", "Hero", "MenuPrincipal", "Hero" }, Host.LevelRequests);
 	}
 
 	[Fact]
 	public void PassAndPlayKeepsFirstScoreThenShowsBoth()
 	{
 		Juego.isMultiplayer = true;
-		Jugar(1f);
-		Tocar(Proxima(), b => b.sensorPerfect);
+		Jugar(2f);
+		for (int i = 0; i < 2; i++) Tocar(Proxima(), b => b.sensorPerfect);
 		Assert.True(Host.RunUntil(() => Hero.instance.pnlPlayer2.gameObject.activeSelf));
-		Assert.Equal(100, Juego.scorePlayer1);
+		Assert.Equal(200, Juego.scorePlayer1);
 		Host.Tap(GameObject.Find("btnPLAY"));
 		Host.Step();
-		Tocar(Proxima(), b => b.sensorPostBueno);
+		for (int i = 0; i < 3; i++) Tocar(Proxima(), b => b.sensorPerfect);
 		Assert.Equal("Player 2", GameObject.Find("lbPlayer").GetComponent<UILabel>().text);
 		Assert.True(Host.RunUntil(() => Hero.instance.pnlFinPartida.gameObject.activeSelf));
-		Assert.Equal("100", GameObject.Find("lbScorePlayer1").GetComponent<UILabel>().text);
-		Assert.Equal("50", GameObject.Find("lbScorePlayer2").GetComponent<UILabel>().text);
+		Assert.Equal("200", GameObject.Find("lbScorePlayer1").GetComponent<UILabel>().text);
+		Assert.Equal("300", GameObject.Find("lbScorePlayer2").GetComponent<UILabel>().text);
 	}
 
 	[Theory]

@@ -289,13 +289,13 @@ public class MPCTests : Escena
 	}
 
 	[Fact]
-	public void Job15_MicrophoneTakeStopsOnPressOrAt30sAndSaves_ThenRecStillSaves()
+	public void Job15_MicrophoneTakeStopsOnPressOrAt30sAndSaves_ThenMicAndRecStillRecord()
 	{
 		Host.FeedMicrophone(Enumerable.Repeat(0.25f, 44100).ToArray());
 		Toca(ctl[T.MIC]);
 		Assert.True(LedOn(T.MIC, this));
 		Assert.Equal(30f, mpc.microfono.clip.length);
-		Host.Run(1f);
+		Host.Run(1.5f);
 		Toca(ctl[T.MIC]);
 		Assert.True(mpc.panelPostREC.gameObject.activeSelf);
 		Guardar("Voz");
@@ -304,12 +304,19 @@ public class MPCTests : Escena
 		Assert.Null(mpc.microfono.clip);
 		Assert.False(mpc.panelPostREC.gameObject.activeSelf);
 
-		Host.Run(1f);
+		// Started while the first take's wait still runs: this take gets its full 30 s.
 		Toca(ctl[T.MIC]);
 		Host.Run(29f, 0.25f);
 		Assert.False(mpc.panelPostREC.gameObject.activeSelf);
 		Assert.True(Host.RunUntil(() => mpc.panelPostREC.gameObject.activeSelf, 2f, 0.25f));
 		Assert.False(LedOn(T.MIC, this));
+		Guardar("Voz2");
+		Assert.True(Host.RunUntil(() => Muestras().Contains("TRACKS/Voz2.wav"), 5f));
+		Toca(ctl[T.MIC]);
+		Assert.NotNull(mpc.microfono.clip);
+		Host.Run(1f);
+		Toca(ctl[T.MIC]);
+		Assert.True(mpc.panelPostREC.gameObject.activeSelf);
 
 		Toca(ctl[T.REC]);
 		Host.Step();

@@ -425,6 +425,8 @@ namespace StandIn
 			return c;
 		}
 
+		internal static void StopCoroutines(MonoBehaviour mb) { coroutines.RemoveAll(c => c.owner == mb); }
+
 		static void Advance(Coroutine c)
 		{
 			c.ready = null;

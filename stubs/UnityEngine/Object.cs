@@ -289,6 +289,8 @@ namespace UnityEngine
 			return r is IEnumerator e ? Host.StartCoroutine(this, e) : null;
 		}
 
+		public void StopAllCoroutines() { Host.StopCoroutines(this); }
+
 
 		public void Invoke(string methodName, float time) { Host.AddInvoke(this, methodName, time, -1f); }
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { Host.AddInvoke(this, methodName, time, repeatRate); }
