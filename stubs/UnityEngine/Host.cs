@@ -265,7 +265,7 @@ namespace StandIn
 			{
 				if (mb.onEnabled) { mb.onEnabled = false; Call(mb, "OnDisable", new object[0], false); }
 				if (mb.awoken) Call(mb, "OnDestroy", new object[0], false);
-				coroutines.RemoveAll(co => co.owner == mb);
+				StopCoroutines(mb);
 				invokes.RemoveAll(i => i.mb == mb);
 			}
 			c.gameObject.components.Remove(c);
@@ -280,7 +280,7 @@ namespace StandIn
 			foreach (MonoBehaviour mb in go.components.OfType<MonoBehaviour>().ToArray())
 			{
 				if (mb.awoken) Call(mb, "OnDestroy", new object[0], false);
-				coroutines.RemoveAll(co => co.owner == mb);
+				StopCoroutines(mb);
 				invokes.RemoveAll(i => i.mb == mb);
 			}
 			go.transform.parentT?.children.Remove(go.transform);
