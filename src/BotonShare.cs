@@ -29,8 +29,8 @@ public class BotonShare : MonoBehaviour
 
     #region METODOS
     /// <summary>
-    /// The OK button shares to whichever targets are selected. If both are on, only the Facebook
-    /// coroutine is started. With neither selected the window stays open.
+    /// The OK button shares to whichever targets are selected. With neither selected the window
+    /// stays open.
     /// </summary>
     void OnPress(bool isPressed)
     {
@@ -47,6 +47,7 @@ public class BotonShare : MonoBehaviour
                         {
                             Debug.Log("Compartiendo en FB & Twitter");
                             StartCoroutine(compartirEnFB(lblShare.text));
+                            StartCoroutine(compartirEnTwitter(lblShare.text));
                             Singletone<MPC>.instance.mostrarVentanaShare(false);
                         }
                         else if (shareOnFB)

@@ -94,6 +94,12 @@ public class Grabador : Singletone<Grabador> {
 		for (int i = 0; i < dataSource.Length; ++i) {
 			dataSource[i] = dataSource[i] * gain;
 		}
+
+		if (checkSaturation) {
+			if (Mathf.Max(dataSource) > 1.0f) {
+				Debug.LogError("Saturated! Add a gain filter / compressor or turn down your audiosources' volume");
+			}
+		}
 		
 		for(int i = 0; i < dataSource.Length; i++) {
 			dataSource[i] = Mathf.Clamp(dataSource[i], -1.0f, 1.0f);
@@ -114,12 +120,6 @@ public class Grabador : Singletone<Grabador> {
 		}
 		
 		fileStream.Write(bytesData, 0, bytesData.Length );
-
-		if (checkSaturation) {
-			if (Mathf.Max(dataSource) > 1.0f) {
-				Debug.LogError("Saturated! Add a gain filter / compressor or turn down your audiosources' volume");
-			}
-		}
 	}
 
 	/// <summary>
@@ -213,7 +213,7 @@ public class Grabador : Singletone<Grabador> {
 		AudioClip clip = www.GetAudioClip(false);
 
 		// quitar directorio 
-		string[] parts = path.Split (new Char[]{'\\'});
+		string[] parts = path.Split (new Char[]{'\\', '/'});
 		clip.name = parts [parts.Length - 1];
 
 		Singletone<Grabador>.instance.grabacion = clip;

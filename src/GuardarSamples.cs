@@ -106,8 +106,8 @@ public class GuardarSamples : Singletone<GuardarSamples> {
 	}
 
 	private bool filtrarTipoArchivo(string filename) {
-		// Matches "wav" anywhere in the full path, not only in the extension.
-		if (filename.IndexOf ("wav") > -1) {
+		// Matches the extension only: the folder or another part of the name may hold "wav".
+		if (filename.EndsWith (".wav")) {
 			return true;
 		}
 		return false;
@@ -134,7 +134,7 @@ public class GuardarSamples : Singletone<GuardarSamples> {
 		foreach (Sample s in samples) {
 			float duracion = s.DuracionEnSegundos * 1.0f;
 			stringJson = stringJson + "{ \"categoria\": \"" + s.Categoria + "\", \"titulo\": \""
-			    + s.Titulo + "\", \"duracion\": " + duracion + "}";
+			    + s.Titulo + "\", \"duracion\": " + duracion.ToString(System.Globalization.CultureInfo.InvariantCulture) + "}";
 
 			// Puts a comma only between items, so the result can be wrapped in a JSON array.
 			if (i < samples.Count - 1) {

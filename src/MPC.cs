@@ -117,8 +117,7 @@ public class MPC : Singletone<MPC> {
     AudioClip sampleACargar;
     /// <summary>
     /// Player tracks are looked up by exact file name in persistentDataPath. The wait coroutine
-    /// starts whether or not a match was found, so with no match it keeps polling sampleACargar
-    /// every frame until some later load sets it.
+    /// starts only when a match was found.
     /// </summary>
     private void buscarArchivoTrackPropioDelJuegador(string nombre){
         DirectoryInfo dir = new DirectoryInfo(Application.persistentDataPath);
@@ -131,12 +130,14 @@ public class MPC : Singletone<MPC> {
             if(f.Name == nombre){
                 Debug.Log("nombre sample propio a cargar: "+f.Name);
                 StartCoroutine(cargarArchivoSamplePropioDelJugador(f.FullName));
+                encontrado = true;
                 break;
             }
                     
             
         }
-        StartCoroutine(esperarCargaSamplePropio());
+        if(encontrado)
+            StartCoroutine(esperarCargaSamplePropio());
     }
 
     /// <summary>
@@ -152,7 +153,7 @@ public class MPC : Singletone<MPC> {
         AudioClip clip = www.GetAudioClip(false); //PARA CARGAR RUTA LOCAL : http://unitygems.com/downloadaudio/
 
         //nombre del clip cargado
-        string[] parts = path.Split('\\');
+        string[] parts = path.Split('\\', '/');
         clip.name = parts[parts.Length - 1];
 
         Singletone<MPC>.instance.sampleACargar = clip;
@@ -351,6 +352,7 @@ public class MPC : Singletone<MPC> {
             if(Singletone<MPC>.instance.botonesEnPitch.Contains(Singletone<MPC>.instance.BotonMPCActivo)){
                 Singletone<MPC>.instance.botonesEnPitch.Remove(Singletone<MPC>.instance.BotonMPCActivo);
                 Singletone<MPC>.instance.botonMPCActivo.audio.loop = false;
+                Singletone<MPC>.instance.botonMPCActivo.led.renderer.sharedMaterial = Singletone<MPC>.instance.materialNormal;
             }else{
                 Singletone<MPC>.instance.botonesEnPitch.Add(Singletone<MPC>.instance.botonMPCActivo);
                 Singletone<MPC>.instance.botonMPCActivo.audio.loop = true;

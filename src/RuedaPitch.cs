@@ -35,10 +35,10 @@ public class RuedaPitch : MonoBehaviour {
 
 	/// <summary>
 	/// giroZ is added every frame until a drag ends, so the wheel keeps turning while the finger is
-	/// held still.
+	/// held still. eulerAngles reads 0 to 360, so z is taken as a signed angle before the clamp.
 	/// </summary>
 	void LateUpdate () {
-		transform.eulerAngles = new Vector3(transform.eulerAngles.x, transform.eulerAngles.y, Mathf.Clamp(transform.eulerAngles.z + giroZ, minRotZ, maxRotZ));
+		transform.eulerAngles = new Vector3(transform.eulerAngles.x, transform.eulerAngles.y, Mathf.Clamp(Mathf.DeltaAngle(0f, transform.eulerAngles.z) + giroZ, minRotZ, maxRotZ));
 	}
 
 	void On_DragStart(Gesture gesture) {

@@ -171,6 +171,9 @@ public class MPCTests : Escena
 		Assert.Same(mpc.materialLEDS, Led(padPitch));
 		EasyTouch.RaiseDrag(rueda.gameObject, new Vector2(10f, 0f));
 		Assert.True(padPitch.audio.pitch > 1f);
+		EasyTouch.RaiseDrag(rueda.gameObject, new Vector2(-10f, 0f));
+		Host.Run(0.5f);
+		Assert.Equal(360f + rueda.minRotZ, rueda.transform.eulerAngles.z, 2);
 		EasyTouch.RaiseDragEnd(rueda.gameObject, new Vector2(0f, 0f));
 		Assert.Equal(1f, padPitch.audio.pitch);
 
@@ -255,6 +258,9 @@ public class MPCTests : Escena
 	[Fact]
 	public void Job14_RecordsTheMixToAValidWavAndSavesItUnderTracks()
 	{
+		File.WriteAllText(Path.Combine(Application.persistentDataPath, "notas_wav.txt"), "hola");
+		System.Globalization.CultureInfo cultura = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("es-ES");
 		Toca(ctl[T.REC]);
 		Toca(pad);
 		Host.Run(0.5f);
@@ -270,7 +276,9 @@ public class MPCTests : Escena
 		Guardar("MiToma");
 		Assert.True(Host.RunUntil(() => Muestras().Contains("TRACKS/MiToma.wav"), 5f));
 		Assert.Equal(w.Length - 44, Wav("MiToma.wav").Length - 44);
+		System.Globalization.CultureInfo.CurrentCulture = cultura;
 		Assert.Contains("BASS/BajoSilencioCorto", Muestras());
+		Assert.DoesNotContain("TRACKS/notas_wav.txt", Muestras());
 		Assert.False(mpc.panelPostREC.gameObject.activeSelf);
 	}
 

@@ -159,6 +159,6 @@ public class ServiciosTests : Escena
 
 		Host.Run(200f, 0.5f);
 		Assert.Equal(2, Object.FindObjectsOfType(typeof(GameObject)).Count(g => g.name == "Nota(Clone)"));
-		Assert.InRange(rueda.transform.eulerAngles.z, 5 * Time.time - 0.1f, 5 * Time.time + 0.1f);
+		Assert.InRange(rueda.transform.eulerAngles.z, 5 * Time.time % 360f - 0.1f, 5 * Time.time % 360f + 0.1f);
 	}
 }

@@ -183,11 +183,13 @@ namespace UnityEngine
 		public override string ToString() { return "(" + x.ToString("F1") + ", " + y.ToString("F1") + ", " + z.ToString("F1") + ")"; }
 	}
 
-	/// <summary>Holds its Euler angles: there is no renderer to need more.</summary>
+	/// <summary>Holds its Euler angles, each kept from 0 to 360 as the engine reads them back: there is
+	/// no renderer to need more.</summary>
 	public struct Quaternion
 	{
 		readonly Vector3 euler;
-		internal Quaternion(Vector3 euler) { this.euler = euler; }
+		internal Quaternion(Vector3 euler) { this.euler = new Vector3(Grados(euler.x), Grados(euler.y), Grados(euler.z)); }
+		static float Grados(float a) { a %= 360f; return a < 0f ? a + 360f : a; }
 		public static Quaternion identity { get { return new Quaternion(Vector3.zero); } }
 		public static Quaternion Euler(float x, float y, float z) { return new Quaternion(new Vector3(x, y, z)); }
 		public Vector3 eulerAngles { get { return euler; } }
@@ -217,6 +219,7 @@ namespace UnityEngine
 		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
 		public static float Cos(float f) { return (float)Math.Cos(f); }
+		public static float DeltaAngle(float current, float target) { float d = (target - current) % 360f; return d > 180f ? d - 360f : d <= -180f ? d + 360f : d; }
 		public static float Max(params float[] values) { return values.Length == 0 ? 0f : values.Max(); }
 	}
 
