@@ -33,7 +33,7 @@ public class BotonNextSongSP : MonoBehaviour {
             }
             // Wrapping to 0 leaves the selection and scene unchanged; any other index reloads the
             // current scene with the next song.
-            index = (index < (songsList.cAmateur.Length - 1)) ? index + 1 : 0;
+            index = (index < ((cancion.name.Contains("Pro") ? songsList.cPro.Length : songsList.cAmateur.Length) - 1)) ? index + 1 : 0;
             if (index > 0)
             {
                 Juego.cancionSeleccionada = (cancion.name.Contains("Pro")) ? songsList.cPro[index] : songsList.cAmateur[index];

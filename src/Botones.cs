@@ -273,13 +273,13 @@ public class Botones : MonoBehaviour {
 		Debug.Log ("Radio - Assigning the Stremed AudioClip to my local MyRadioClip.");
 		// Not 3D and streamed, so playback can begin while data is still coming in.
 		MyRadioClip =  www.GetAudioClip(false, true, AudioType.MPEG);
-		MyRadioClip.name = "radio music";
 		    
 		Debug.Log ("Radio - Trying to play my AudioSource.");
 		if (MyRadioClip == null) {
 			Debug.Log ("Radio - Update, MyRadioClip is null, so... bad news");
 		} else {
 				Debug.Log("Assigning clip to AS.clip.");
+				MyRadioClip.name = "radio music";
 				myAS.clip = MyRadioClip;
 				
 				Debug.Log ("Radio Playing.");
@@ -300,8 +300,10 @@ public class Botones : MonoBehaviour {
 
 	/// <summary>
 	/// Also resumes the menu music, so every scene change through here leaves that music playing.
+	/// A download still waiting in StartListening is stopped with it.
 	/// </summary>
 	public void StopListening(){
+		StopAllCoroutines();
 		if(myAS!=null)
 		{
 			myAS.Stop();

@@ -37,8 +37,8 @@ public class NotaPrueba : MonoBehaviour {
 	}
 	
 	void FixedUpdate(){
-		// Integer division: bpm 90 gives 1, not 1.5.
-		timeScale = (bpm/60)*Time.deltaTime;
+		// bpm 90 gives 1.5.
+		timeScale = (bpm/60f)*Time.deltaTime;
 		eighthBeatTimer += timeScale; 
 		if (eighthBeatTimer >= adjustNotes) {
 			if (posicion >= tabla.Length) {

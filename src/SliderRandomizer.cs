@@ -60,8 +60,9 @@ public class SliderRandomizer : MonoBehaviour
 
     void ChangeValue()
     {
-        // Random heights only while the radio plays; otherwise the meter falls to zero.
-        if (myAS.isPlaying)
+        // Random heights only while the radio plays; otherwise, or with no RadioAS, the meter falls
+        // to zero.
+        if (myAS != null && myAS.isPlaying)
         {
             newSliderValue = Random.Range(0.0f, 1.0f);
         }

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class SpriteSheetNGUI : MonoBehaviour {
 
-	public int _fps = 10;	
+	public float _fps = 10;	
 	private int _lastFrame = -1;
 	private bool FirstTime = true;
 
@@ -28,13 +28,12 @@ public class SpriteSheetNGUI : MonoBehaviour {
 		NumberFrames = spriteNames.Length;
 
 		if (TimePlaying > 0) {
-			// Integer division. 4 frames over 2 s gives 2 fps, but over 5 s it gives 0 fps and the
-			// first frame stays.
-			_fps = NumberFrames / TimePlaying;
+			// 4 frames over 2 s gives 2 fps, over 5 s 0.8 fps.
+			_fps = (float)NumberFrames / TimePlaying;
 				}
 		else {
 			// _fps must be non-zero here. 4 frames at 10 fps gives TimePlaying 0.
-			TimePlaying = NumberFrames / _fps;
+			TimePlaying = (int)(NumberFrames / _fps);
 		}
 
 	}
@@ -53,7 +52,7 @@ public class SpriteSheetNGUI : MonoBehaviour {
 		// At 10 fps, 0.35 s gives frame 3 of 4.
 		CurrentFrame = ((int)(MyTime * _fps)) % NumberFrames;
 
-		if (!IsLoop && CurrentFrame == NumberFrames - 1)
+		if (!IsLoop && mySprite.spriteName == spriteNames[NumberFrames - 1])
 						FirstTime = false;
 
 

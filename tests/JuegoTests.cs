@@ -205,6 +205,10 @@ public class JuegoTests : Escena
 		Host.Tap(GameObject.Find("btnNextSong"));
 		Assert.Equal(EscenaHero.Amateur[1], Juego.cancionSeleccionada);
 		Assert.Equal(new[] { "Hero", "Hero", "MenuPrincipal", "Hero" }, Host.LevelRequests);
+		GameObject.Find("_ListaCanciones").GetComponent<ListaCancionesMP>().cAmateur = new[] { EscenaHero.Amateur[0] };
+		Juego.cancionSeleccionada = EscenaHero.Pro[0];
+		Host.Tap(GameObject.Find("btnNextSong"));
+		Assert.Equal(EscenaHero.Pro[1], Juego.cancionSeleccionada);
 	}
 
 	[Fact]

@@ -143,6 +143,11 @@ public class ServiciosTests : Escena
 			n.bpm = 60;
 			n.tabla = new[] { 1, 0, 1 };
 			n.prefab = Host.Prefab(new GameObject("Nota")).transform;
+			n = Nuevo<NotaPrueba>("NotaLenta");
+			n.bpm = 30;
+			n.tabla = new[] { 1 };
+			n.prefab = Host.Prefab(new GameObject("NotaLenta")).transform;
+			Nuevo<UISprite>("Foreground", Nuevo<UISlider>("Medidor").transform).transform.parent.gameObject.AddComponent<SliderRandomizer>();
 		});
 		UISprite sprite = hoja.GetComponent<UISprite>();
 		var vistos = new System.Collections.Generic.HashSet<string>();
@@ -152,13 +157,14 @@ public class ServiciosTests : Escena
 
 		hoja.StopAnimation(true);
 		Host.Run(1f);
-		string quieto = sprite.spriteName;
+		Assert.Equal("4", sprite.spriteName);
 		Host.Run(1f);
-		Assert.Equal(quieto, sprite.spriteName);
+		Assert.Equal("4", sprite.spriteName);
 		Assert.False(chispa);
 
 		Host.Run(200f, 0.5f);
 		Assert.Equal(2, Object.FindObjectsOfType(typeof(GameObject)).Count(g => g.name == "Nota(Clone)"));
+		Assert.Equal(3, Object.FindObjectsOfType(typeof(GameObject)).Count(g => g.name == "NotaLenta(Clone)"));
 		Assert.InRange(rueda.transform.eulerAngles.z, 5 * Time.time % 360f - 0.1f, 5 * Time.time % 360f + 0.1f);
 	}
 }
