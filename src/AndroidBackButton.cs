@@ -75,11 +75,12 @@ public class AndroidBackButton : MonoBehaviour {
                     parent.gameObject.SetActive(true);
                     break;
                 case TipoAccion.BACK:
-                    // Cleared on every path; isMultiplayer2 is cleared too when set, even when
-                    // only the submenu changes.
+                    // Cleared on every path; isMultiplayer2 only on leaving, so that a BACK from a
+                    // submenu still lets the next one disconnect.
                     Juego.isMultiplayer = false;
                     if (Juego.isMultiplayer2) {
                         if (Panel_Multiplayer.activeSelf) {
+                            Juego.isMultiplayer2 = false;
                             PhotonNetwork.Disconnect();
                             Application.LoadLevel("MenuPrincipal");
                         }
@@ -88,7 +89,6 @@ public class AndroidBackButton : MonoBehaviour {
                             Panel_Create.SetActive(false);
                             Panel_Join.SetActive(false);
                         }
-                        Juego.isMultiplayer2 = false;
                     }
                     else {Application.LoadLevel("MenuPrincipal");}                    
                     break;

@@ -34,12 +34,12 @@ public class BotonesMP : Photon.MonoBehaviour
 		
 	    failConnectMesage = string.Empty;
 			
-		// Every action, BACK included, stops here while not connected, so BACK cannot leave the
-		// menu offline.
-		if(!PhotonNetwork.connected)
+		// Every action but BACK stops here while not connected, with its message shown.
+		if(!PhotonNetwork.connected && tipo != TipoBotonMP.BACK)
 		{
 			failConnectMesage = "Not conected to MasterServer";
             Debug.Log("Can't connect to MasterServer.");
+            transform.parent.parent.BroadcastMessage("ShowError", failConnectMesage);
             return;
 		}
 				
@@ -52,7 +52,7 @@ public class BotonesMP : Photon.MonoBehaviour
 	            failConnectMesage = "Not conected to MasterServer";
 	            Debug.Log("Not conected to MasterServer.");
 			}
-			// isMultiplayer2 marks the networked mode; BACK clears both flags.
+			// isMultiplayer2 marks the networked mode; BACK clears it on leaving the menu.
 			Juego.isMultiplayer=false;
 			Juego.isMultiplayer2=true;
 			Panel_Multiplayer.SetActive(false);
@@ -98,11 +98,11 @@ public class BotonesMP : Photon.MonoBehaviour
 			break;
 		case TipoBotonMP.BACK:
 			Juego.isMultiplayer=false;
-			Juego.isMultiplayer2=false;
 			// From the main multiplayer panel BACK disconnects and leaves the scene; from a
 			// sub-panel it only returns to the main panel.
 			if (Panel_Multiplayer.activeSelf)
 			{
+				Juego.isMultiplayer2=false;
                 PhotonNetwork.Disconnect();
 				Application.LoadLevel("MenuPrincipal");
 			}

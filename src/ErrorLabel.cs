@@ -34,7 +34,8 @@ public class ErrorLabel : Photon.MonoBehaviour
 
         transform.localScale = myScale;
 
-        // Each call starts its own coroutine, so an earlier timer can clear a newer message early.
+        // An earlier timer is stopped, so each message shows for the whole showTime.
+        StopAllCoroutines();
         StartCoroutine(FadeOut());
     }
 

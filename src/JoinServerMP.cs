@@ -39,6 +39,7 @@ public class JoinServerMP : MonoBehaviour
         {
             failConnectMesage = "Not conected to MasterServer";
             Debug.Log("Not conected to MasterServer");
+            transform.parent.parent.BroadcastMessage("ShowError", failConnectMesage);
             return;
         }
 	
@@ -62,7 +63,7 @@ public class JoinServerMP : MonoBehaviour
 				if(player.name==PhotonMngr.roomName)
 				{
 					// Only a room with one player is joined; a count of zero or above two matches
-					// neither branch and gives no message.
+					// neither branch and gets the message below.
 					if(player.playerCount==1)
 					{
 						PhotonNetwork.JoinRoom(PhotonMngr.roomName);	
@@ -79,6 +80,8 @@ public class JoinServerMP : MonoBehaviour
 				}
 			}
 			
+			if(failConnectMesage == string.Empty)
+				failConnectMesage = "...no room available..";
 	    }
 		
         if(failConnectMesage!=string.Empty)

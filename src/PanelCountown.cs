@@ -26,7 +26,7 @@ public class PanelCountown : MonoBehaviour
         if (Time.realtimeSinceStartup <= internalTime)
             lblTime.text = Mathf.FloorToInt(internalTime - Time.realtimeSinceStartup).ToString();
         else
-            gameManager.iHaveGone = !gameManager.iHaveGone;
+            gameManager.iHaveGone = true;
     }
 
     void OnEnable()

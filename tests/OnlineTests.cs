@@ -133,6 +133,10 @@ public class OnlineTests : Escena
 		Lobby();
 		if (tecla)
 		{
+			Host.Tap(unirse);
+			Host.PressKey(KeyCode.Escape);
+			Host.Step();
+			Assert.True(pMulti.activeSelf && PhotonNetwork.connected);
 			Host.PressKey(KeyCode.Escape);
 			Host.Step();
 		}
@@ -142,11 +146,29 @@ public class OnlineTests : Escena
 			Host.Tap(crear);
 			Host.Tap(aleatoria);
 			Assert.False(pCrear.activeSelf);
-			Assert.Equal("", error.text);
+			Assert.Equal("Not conected to MasterServer", error.text);
+			Host.Tap(atras);
 		}
 		Assert.False(PhotonNetwork.connected);
 		Assert.False(Juego.isMultiplayer2);
-		Assert.Equal(new[] { "MenuPrincipal" }, Host.LevelRequests);
+		Assert.Equal(tecla ? new[] { "MenuPrincipal" } : new[] { "MenuPrincipal", "MenuPrincipal" }, Host.LevelRequests);
+	}
+
+	[Fact]
+	public void JoinShowsWhyWhenNoListedRoomMatchesOrTheConnectionIsLost()
+	{
+		Lobby();
+		PhotonNetwork.HostCreateRoom("otra", 2, null, "Carl");
+		Host.Tap(unirse);
+		sala.value = "Sala";
+		Host.Step();
+		Host.Tap(unirseSala);
+		Assert.Equal("...no room available..", error.text);
+		Host.Run(2.1f);
+		PhotonNetwork.Disconnect();
+		Host.Tap(unirseSala);
+		Assert.Equal("Not conected to MasterServer", error.text);
+		Assert.Empty(Host.LevelRequests);
 	}
 
 	// ---------------- job 11: the match
