@@ -1,4 +1,4 @@
-// Scene-building helpers shared by the tests: a fresh engine and game state for each test, and
+// Scene-building helpers shared by the tests: a fresh engine, culture and game state for each test, and
 // small builders for the objects that scenes hold.
 using System;
 using System.Reflection;
@@ -13,6 +13,7 @@ public abstract class Escena : IDisposable
 	protected Escena()
 	{
 		Host.Reset();
+		System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
 		Juego.isMultiplayer = Juego.isMultiplayer2 = false;
 		Juego.iLeaveRoom = true;
 		Juego.turn = Juego.numPlayer = 0;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -259,8 +260,7 @@ public class MPCTests : Escena
 	public void Job14_RecordsTheMixToAValidWavAndSavesItUnderTracks()
 	{
 		File.WriteAllText(Path.Combine(Application.persistentDataPath, "notas_wav.txt"), "hola");
-		System.Globalization.CultureInfo cultura = System.Globalization.CultureInfo.CurrentCulture;
-		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("es-ES");
+		CultureInfo.CurrentCulture = new CultureInfo("es-ES");
 		Toca(ctl[T.REC]);
 		Toca(pad);
 		Host.Run(0.5f);
@@ -276,7 +276,6 @@ public class MPCTests : Escena
 		Guardar("MiToma");
 		Assert.True(Host.RunUntil(() => Muestras().Contains("TRACKS/MiToma.wav"), 5f));
 		Assert.Equal(w.Length - 44, Wav("MiToma.wav").Length - 44);
-		System.Globalization.CultureInfo.CurrentCulture = cultura;
 		Assert.Contains("BASS/BajoSilencioCorto", Muestras());
 		Assert.DoesNotContain("TRACKS/notas_wav.txt", Muestras());
 		Assert.False(mpc.panelPostREC.gameObject.activeSelf);
